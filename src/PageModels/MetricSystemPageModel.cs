@@ -1,0 +1,146 @@
+using FreshMvvm;
+using SustainableRestaurants.Models.LocalModels;
+using SustainableRestaurants.Models.RemoteModels;
+using SustainableRestaurants.PageModels.BasePageModels;
+using SustainableRestaurants.Services.UserServices;
+using System.Collections.ObjectModel;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+
+namespace SustainableRestaurants.PageModels
+{
+    /// <summary>
+    /// MetricSystem PageModels
+    /// </summary>
+    public class MetricSystemPageModel : BasePageModel
+    {
+        private ObservableCollection<LMSModel> _listItemsSource;
+        private LMSModel _listSelectedItem;
+        private readonly IUserService _userService;
+        /// <summary>
+        /// Holds the pending choice until SaveCommand. It starts as false, so saving without a tap
+        /// sends kilometres.
+        /// </summary>
+        private bool actualUseMiles;
+
+        /// <summary>
+        /// Km is Id 0 and Miles Id 1; the stored useMiles setting decides which one is marked as
+        /// selected.
+        /// </summary>
+        public MetricSystemPageModel(IUserService userService)
+        {
+            _userService = userService;
+            ListItemsSource = new ObservableCollection<LMSModel>();
+            LMSModel model = new LMSModel
+            {
+                Id = 0,
+                Title = "Km"
+            };
+            ListItemsSource.Add(model);
+            LMSModel model2 = new LMSModel
+            {
+                Id = 1,
+                Title = "Miles"
+            };
+            ListItemsSource.Add(model2);
+            if (GetUseMiles())
+            {
+                model.IsSelected = false;
+                model2.IsSelected = true;
+            }
+            else
+            {
+                model.IsSelected = true;
+                model2.IsSelected = false;
+            }
+        }
+
+        public ObservableCollection<LMSModel> ListItemsSource
+        {
+            get => _listItemsSource;
+            set
+            {
+                _listItemsSource = value;
+                RaisePropertyChanged();
+            }
+        }
+
+        public LMSModel ListSelectedItem
+        {
+            get => _listSelectedItem;
+            set
+            {
+                _listSelectedItem = value;
+
+                // The unit is matched by the fixed title "Miles"; every other non-null title means
+                // kilometres.
+                if (value != null && value.Title == "Miles")
+                {
+                    actualUseMiles = true;
+                }
+                else if (value != null && value.Title != "Miles")
+                {
+                    actualUseMiles = false;
+                }
+
+                // The selection is cleared after the command runs so the same row can be tapped
+                // again.
+                if (value != null)
+                {
+                    ListSelectedItemCommand.Execute(value);
+                    _listSelectedItem = null;
+                }
+            }
+        }
+
+        public Command<LMSModel> ListSelectedItemCommand
+        {
+            get
+            {
+                return new Command<LMSModel>(s =>
+                {
+                    //Send message
+                    MessagingCenter.Send(this, "MetricSystemSelected", s);
+                    RaisePropertyChanged(nameof(ListSelectedItem));
+                });
+            }
+        }
+
+        public Command SaveCommand
+        {
+            get
+            {
+                return new Command(async () =>
+                {
+                    UpdateDeviceInfoModel req = new UpdateDeviceInfoModel()
+                    {
+                        DeviceId = await GetDeviceIdAsync(),
+                        Notification = GetUseNotifications(),
+                        Miles = actualUseMiles
+                    };
+                    // The device preference is written only when the server returns a response, so
+                    // a failed call leaves the stored unit unchanged.
+                    var response = await _userService.UpdateDeviceInfoAsync(req, await GetLocalAccessToken(), GetUserID());
+                    if (response != null)
+                    {
+                        // Stored as "true" or "false" in lower case.
+                        Preferences.Set("useMiles", actualUseMiles.ToString().ToLowerInvariant());
+                    }
+                    // The response goes back to the previous page even when it is null.
+                    await CoreMethods.PopPageModel(response, false, true);
+                });
+            }
+        }
+
+        public Command BackCommand
+        {
+            get
+            {
+                return new Command(() =>
+                {
+                    CoreMethods.PopPageModel(false, true);
+                });
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+/*
+ * Exposes a device-level query answering whether notifications are used.
+ */
+namespace SustainableRestaurants.Services.DeviceServices
+{
+    public interface IDevice
+    {
+        bool GetUseNotifications();
+    }
+}
