@@ -9,7 +9,6 @@ using FreshMvvm;
 using Xamarin.Forms;
 using SustainableRestaurants.PageModels.BasePageModels;
 using SustainableRestaurants.Models;
-using SustainableRestaurants.ViewModels;
 using SustainableRestaurants.Services;
 using Acr.UserDialogs;
 using Microsoft.AppCenter.Crashes;

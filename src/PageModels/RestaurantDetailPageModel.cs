@@ -1,11 +1,9 @@
 using System;
-using SustainableRestaurants.Models.Type;
 using System.Collections.ObjectModel;
 using Xamarin.Forms;
 using SustainableRestaurants.PageModels.BasePageModels;
 using SustainableRestaurants.Models.RemoteModels;
 using Xamarin.Forms.GoogleMaps.Clustering;
-using SustainableRestaurants.Helpers;
 using SustainableRestaurants.Models.LocalModels;
 using FFImageLoading.Forms;
 using SustainableRestaurants.Resx;

@@ -59,7 +59,7 @@ namespace SustainableRestaurants.PageModels
 
         private string iconMapListSource;
 
-        private bool isListViewVisible;
+        private bool isListViewVisible = true;
 
         private ObservableCollection<View> carouselViewSource;
 
@@ -1577,6 +1577,7 @@ namespace SustainableRestaurants.PageModels
                                         Name = item.Name,
                                         Address = item.Address,
                                         Distance = item.Distance,
+                                        ShowDistance = item.ShowDistance,
                                         FoeCertification = item.FoeCertification,
                                         FosCertification = item.FosCertification,
                                         Id = item.Id,
@@ -1634,6 +1635,7 @@ namespace SustainableRestaurants.PageModels
                                         Name = item.Name,
                                         Address = item.Address,
                                         Distance = item.Distance,
+                                        ShowDistance = item.ShowDistance,
                                         FoeCertification = item.FoeCertification,
                                         FosCertification = item.FosCertification,
                                         Id = item.Id,
@@ -2704,6 +2706,7 @@ namespace SustainableRestaurants.PageModels
                             Name = item.Name,
                             Address = item.Address,
                             Distance = item.Distance,
+                            ShowDistance = item.ShowDistance,
                             FoeCertification = item.FoeCertification,
                             FosCertification = item.FosCertification,
                             Id = item.Id,
@@ -2779,6 +2782,7 @@ namespace SustainableRestaurants.PageModels
                 Name = item.Name,
                 Address = item.Address,
                 Distance = item.Distance,
+                ShowDistance = item.ShowDistance,
                 FoeCertification = item.FoeCertification,
                 FosCertification = item.FosCertification,
                 Id = item.Id,

@@ -3,6 +3,7 @@ using FreshMvvm;
 using SustainableRestaurants.Utils;
 using SustainableRestaurants.PageModels;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace SustainableRestaurants.Pages

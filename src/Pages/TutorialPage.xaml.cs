@@ -1,8 +1,8 @@
 using SustainableRestaurants.PageModels;
-using SustainableRestaurants.Utilities;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 using Xamarin.Forms.Xaml;
 
 namespace SustainableRestaurants.Pages

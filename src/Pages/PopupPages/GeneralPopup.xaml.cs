@@ -3,7 +3,6 @@
  * constructor, and closes when its button is tapped.
  */
 using System;
-using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 

@@ -3,7 +3,8 @@
  * models with Newtonsoft.Json. Each verb method first rebuilds the default headers through
  * CreateHttpClient and serializes the body with the shared settings. For GET, POST and PUT, a 401
  * reply triggers RefreshToken, and the same request is then sent once more. RefreshToken itself
- * goes through PostAsync against the token endpoint and saves the new token to SecureStorage.
+ * goes through PostAsync against the token endpoint, saves the new token to SecureStorage and puts
+ * it on the client's headers, so the retry carries it.
  * Every failure is caught, so callers get default(TResult), usually null, or false from
  * DeleteAsync, rather than an exception.
  */
@@ -273,6 +274,8 @@ namespace SustainableRestaurants.Services.RequestProviders
             // A failed or empty reply leaves the stored token unchanged.
             if (result != null && !string.IsNullOrEmpty(result.AccessToken))
             {
+                // The token request cleared the headers; the retry that follows needs the new token.
+                CreateHttpClient(result.AccessToken);
                 try
                 {
                     // Replaces the token that later callers read from secure storage. Storage
