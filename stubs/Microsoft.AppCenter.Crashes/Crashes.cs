@@ -11,7 +11,7 @@ namespace Microsoft.AppCenter.Crashes
         public static void TrackError(Exception exception, IDictionary<string, string> properties = null)
         {
             var pairs = (properties ?? new Dictionary<string, string>()).Select(pair => pair.Key + "=" + pair.Value);
-            Console.WriteLine($"[crashes] {exception} {string.Join(" ", pairs)}".TrimEnd());
+            Console.WriteLine($"[crashes] {exception.GetType().FullName}: {exception.Message} {string.Join(" ", pairs)}".TrimEnd());
         }
     }
 }
