@@ -239,6 +239,13 @@ namespace SustainableRestaurants.Tests
                 Assert.True(home.IsBtnLoadMoreVisible);
                 Ui(() => home.BtnLoadMoreCommand.Execute(null));
                 await session.Until(() => home.RestaurantsItemsSource.Count > 0 && home.RestaurantsItemsSource[0].Name == "Ristorante Mole", "the restaurants around the camera");
+
+                var card = (RestaurantView)Ui(() => home.CarouselViewSource[0]);
+                Ui(() => card.AddToFavourites_Tapped(null, EventArgs.Empty));
+                Assert.Equal(new long[] { 27 }, Realm.GetInstance().All<RestaurantListFavouriteModel>().Select(f => f.Id).ToArray());
+                Ui(() => ((TapGestureRecognizer)card.GestureRecognizers[0]).SendTapped(card));
+                await session.Until(() => session.Top is RestaurantDetailPage, "the card's details");
+                Assert.True(session.TopModel<RestaurantDetailPageModel>().IsInFavourites);
             }
         }
 
