@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using FreshMvvm;
 using SustainableRestaurants.Models.RemoteModels;
 using SustainableRestaurants.PageModels.BasePageModels;
@@ -176,7 +177,7 @@ namespace SustainableRestaurants.PageModels
             await _userService.UpdateDeviceInfoAsync(req, await GetLocalAccessToken(), GetUserID());
         }
 
-        private System.Threading.Tasks.Task SendEmail(string address)
+        private Task SendEmail(string address)
         {
             return Email.ComposeAsync(new EmailMessage { To = new List<string> { address } });
         }
