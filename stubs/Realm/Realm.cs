@@ -1,5 +1,6 @@
 /* Stand-in for Realm's Realm: objects kept in memory, shared by every instance on the same data
-   folder, and saved after each change to realm.json in SR_DATA_DIR (type name -> objects). */
+   folder, and saved to realm.json in SR_DATA_DIR (type name -> objects) when a write or a
+   transaction ends. */
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -96,7 +97,6 @@ namespace Realms
                 {
                     list.Add(obj);
                 }
-                Save();
             }
             return obj;
         }
@@ -106,7 +106,6 @@ namespace Realms
             lock (_objects)
             {
                 ListOf(obj.GetType()).Remove(obj);
-                Save();
             }
         }
 
