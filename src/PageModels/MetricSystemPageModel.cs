@@ -18,8 +18,8 @@ namespace SustainableRestaurants.PageModels
         private LMSModel _listSelectedItem;
         private readonly IUserService _userService;
         /// <summary>
-        /// Holds the pending choice until SaveCommand. It starts as false, so saving without a tap
-        /// sends kilometres.
+        /// Holds the pending choice until SaveCommand. It starts as the stored unit, so saving without
+        /// a tap keeps the marked unit.
         /// </summary>
         private bool actualUseMiles;
 
@@ -43,6 +43,7 @@ namespace SustainableRestaurants.PageModels
                 Title = "Miles"
             };
             ListItemsSource.Add(model2);
+            actualUseMiles = GetUseMiles();
             if (GetUseMiles())
             {
                 model.IsSelected = false;

@@ -87,7 +87,7 @@ namespace SustainableRestaurants.PageModels
 
         private string nameSearchText;
 
-        private string addressSearchText;
+        private string addressSearchText = "";
 
         private bool isFrameVisible = true;
 

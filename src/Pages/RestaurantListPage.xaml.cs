@@ -25,8 +25,8 @@ namespace SustainableRestaurants.Pages
 
         protected override void OnBindingContextChanged()
         {
-            base.OnBindingContextChanged();
             PageModel = BindingContext as RestaurantListPageModel;
+            base.OnBindingContextChanged();
         }
 
         protected override void OnAppearing()

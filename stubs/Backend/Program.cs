@@ -2,6 +2,7 @@
  * Stand-in for the app's restaurant backend (OAuth token, device and restaurant routes under
  * /api/v1) and for Google's Places web service (autocomplete/json, details/json). Restaurants and
  * places come from the embedded data.json; tokens and devices live in memory, per started server.
+ * A search near a point keeps restaurants within 30 km of it.
  */
 using System.Globalization;
 using System.Text.Json;

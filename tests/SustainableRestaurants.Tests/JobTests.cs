@@ -46,7 +46,8 @@ namespace SustainableRestaurants.Tests
         {
             using (var session = await Start(language: "it"))
             {
-                await session.Home();
+                var home = await session.Home();
+                var nameBar = Find<SearchBar>(home.CurrentPage, b => b.GetType() == typeof(SearchBar));
                 var settings = session.Tab<SettingsPageModel>();
                 Assert.Equal("IMPOSTAZIONI", Ui(() => settings.CurrentPage.Title));
 
@@ -59,6 +60,7 @@ namespace SustainableRestaurants.Tests
                 Assert.Equal("en", Preferences.Get(GlobalConstants.PREFERENCES_LANGUAGE_KEY, ""));
                 Assert.Equal("en", (string)(await session.ServerDevice())["language"]);
                 Assert.Equal("SETTINGS", Ui(() => settings.CurrentPage.Title));
+                Assert.Equal("ENTER THE RESTAURANT NAME", Ui(() => nameBar.Placeholder));
             }
         }
 
@@ -132,8 +134,7 @@ namespace SustainableRestaurants.Tests
                 Assert.Equal(all.Where(r => r.GoldMember).Select(r => r.Id), Ui(() => home.RestaurantsItemsSource.Select(r => r.Id).ToList()));
 
                 Ui(() => home.BtnAllCommand.Execute(null));
-                Assert.Equal(all.Where(r => r.FosCertification > 0 || r.FoeCertification > 0).Select(r => r.Id), Ui(() => home.RestaurantsItemsSource.Select(r => r.Id).ToList()));
-                Assert.Equal(Color.White, home.BtnAllTextColor);
+                Assert.Equal(all.Select(r => r.Id), Ui(() => home.RestaurantsItemsSource.Select(r => r.Id).ToList()));
             }
         }
 

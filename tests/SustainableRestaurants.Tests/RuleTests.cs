@@ -62,7 +62,7 @@ namespace SustainableRestaurants.Tests
         }
 
         [Fact]
-        public async Task LanguageAtStartAndUnitSavedWithoutATap()
+        public async Task LanguageAtStartAndMarkedUnitKeptWithoutATap()
         {
             using (var session = await Start())
             {
@@ -82,8 +82,8 @@ namespace SustainableRestaurants.Tests
                 Ui(() => settings.MetricSystemCommand.Execute(null));
                 Ui(() => session.TopModel<MetricSystemPageModel>().SaveCommand.Execute(null));
                 await session.Until(() => session.Top is TabRootPage, "back at the settings");
-                Assert.Equal("false", Preferences.Get(GlobalConstants.PREFERENCES_USE_MILES, ""));
-                Assert.Equal("Km", settings.LblSelectedMetricSystem);
+                Assert.Equal("true", Preferences.Get(GlobalConstants.PREFERENCES_USE_MILES, ""));
+                Assert.Equal("Miles", settings.LblSelectedMetricSystem);
             }
         }
     }
@@ -186,7 +186,7 @@ namespace SustainableRestaurants.Tests
             using (var session = await Start())
             {
                 var home = await session.Home();
-                Ui(() => { home.AddressSearchText = ""; home.SearchCityCommand.Execute(null); });
+                Ui(() => home.SearchCityCommand.Execute(null));
                 Assert.True(home.IsLabelNoPlacesVisible);
                 Ui(() => home.BtnFOSCommand.Execute(null));
                 Assert.Empty(Ui(() => home.RestaurantsItemsSource.ToList()));
