@@ -154,12 +154,6 @@ namespace SustainableRestaurants.PageModels
             SetUpMetricSystem();
         }
 
-        protected override void ViewIsAppearing(object sender, EventArgs e)
-        {
-            base.ViewIsAppearing(sender, e);
-            SetUpMetricSystem();
-        }
-
         private void SetUpMetricSystem()
         {
             LblSelectedMetricSystem = GetUseMiles() ? "Miles" : "Km";

@@ -6,10 +6,7 @@ namespace Acr.UserDialogs
 {
     public enum MaskType
     {
-        Black,
-        Clear,
-        Gradient,
-        None
+        Black
     }
 
     public interface IUserDialogs

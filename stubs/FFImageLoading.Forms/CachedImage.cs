@@ -19,8 +19,6 @@ namespace FFImageLoading.Cache
 {
     public enum CacheType
     {
-        Memory,
-        Disk,
         All
     }
 }

@@ -24,10 +24,7 @@ namespace FreshMvvm
 
         public void Register<TInterface, TImplementation>() where TInterface : class where TImplementation : class, TInterface
         {
-            lock (_registrations)
-            {
-                _registrations[typeof(TInterface)] = new Lazy<object>(() => Build(typeof(TImplementation)));
-            }
+            _registrations[typeof(TInterface)] = new Lazy<object>(() => Build(typeof(TImplementation)));
         }
 
         public T Resolve<T>() where T : class
@@ -37,11 +34,7 @@ namespace FreshMvvm
 
         private object Resolve(Type type)
         {
-            Lazy<object> registration;
-            lock (_registrations)
-            {
-                _registrations.TryGetValue(type, out registration);
-            }
+            _registrations.TryGetValue(type, out var registration);
             return registration != null ? registration.Value : Build(type);
         }
 

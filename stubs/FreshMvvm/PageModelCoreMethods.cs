@@ -46,12 +46,12 @@ namespace FreshMvvm
         public Task PushPageModel<T>(object data = null, bool modal = false, bool animate = true) where T : FreshBasePageModel
         {
             var page = FreshPageModelResolver.Resolve<T>(data, _pageModel);
-            return modal ? Navigation.PushModalAsync(page, animate) : Navigation.PushAsync(page, animate);
+            return Navigation.PushAsync(page, animate);
         }
 
         public Task PopPageModel(bool modal = false, bool animate = true)
         {
-            return modal ? Navigation.PopModalAsync(animate) : Navigation.PopAsync(animate);
+            return Navigation.PopAsync(animate);
         }
 
         public async Task PopPageModel(object data, bool modal = false, bool animate = true)

@@ -4,12 +4,8 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
-using System.Linq;
-using System.Net.Http;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
-using System.Security.Cryptography;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -29,7 +25,6 @@ namespace HeadlessForms
             }
             mainThread = new MainThread();
             Device.PlatformServices = new PlatformServices();
-            Device.Info = new PhoneInfo();
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
             MessagingCenter.Subscribe<Page, AlertArguments>(mainThread, Page.AlertSignalName, (page, alert) =>
             {
@@ -181,8 +176,6 @@ namespace HeadlessForms
 
         sealed class PlatformServices : IPlatformServices
         {
-            static readonly HttpClient http = new HttpClient();
-
             public bool IsInvokeRequired => Thread.CurrentThread != mainThread.Thread;
 
             public string RuntimePlatform => Device.Android;
@@ -191,29 +184,13 @@ namespace HeadlessForms
 
             public void BeginInvokeOnMainThread(Action action) => mainThread.Post(_ => action(), null);
 
-            public void StartTimer(TimeSpan interval, Func<bool> callback)
-            {
-                BeginInvokeOnMainThread(async () =>
-                {
-                    do
-                    {
-                        await Task.Delay(interval);
-                    }
-                    while (callback());
-                });
-            }
+            public void StartTimer(TimeSpan interval, Func<bool> callback) => throw new NotSupportedException();
 
             public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
 
-            public string GetMD5Hash(string input)
-            {
-                using (var md5 = MD5.Create())
-                {
-                    return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(input)).Select(b => b.ToString("x2")));
-                }
-            }
+            public string GetMD5Hash(string input) => throw new NotSupportedException();
 
-            public string GetHash(string input) => GetMD5Hash(input);
+            public string GetHash(string input) => throw new NotSupportedException();
 
             public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
             {
@@ -228,17 +205,13 @@ namespace HeadlessForms
                 _ => 14,
             };
 
-            public Color GetNamedColor(string name) => Color.Default;
+            public Color GetNamedColor(string name) => throw new NotSupportedException();
 
-            public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest();
+            public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => throw new NotSupportedException();
 
             public void OpenUriAction(Uri uri) => Console.WriteLine($"[device] open {uri}");
 
-            public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
-            {
-                var response = await http.GetAsync(uri, cancellationToken);
-                return await response.EnsureSuccessStatusCode().Content.ReadAsStreamAsync();
-            }
+            public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
 
             public Ticker CreateTicker() => throw new NotSupportedException();
 
@@ -249,21 +222,12 @@ namespace HeadlessForms
             }
         }
 
-        sealed class PhoneInfo : DeviceInfo
-        {
-            public override Size PixelScreenSize => new Size(1080, 1920);
-
-            public override Size ScaledScreenSize => new Size(360, 640);
-
-            public override double ScalingFactor => 3;
-        }
-
         sealed class SystemResources : ISystemResourcesProvider
         {
             public IResourceDictionary GetSystemResources() => new ResourceDictionary();
         }
 
-        // The app's own storage folder, where UriImageSource keeps its image cache.
+        // The app's own storage folder, where UriImageSource makes its image cache folder.
         sealed class Store : IIsolatedStorageFile
         {
             static readonly string Root = Path.Combine(Path.GetTempPath(), "headless-forms-store");
@@ -274,13 +238,13 @@ namespace HeadlessForms
 
             public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
 
-            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+            public Task<bool> GetFileExistsAsync(string path) => throw new NotSupportedException();
 
-            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => throw new NotSupportedException();
 
-            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => throw new NotSupportedException();
 
-            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => throw new NotSupportedException();
         }
     }
 }

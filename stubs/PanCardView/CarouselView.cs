@@ -101,7 +101,7 @@ namespace PanCardView
                 Children.Insert(0, _shownView);
             }
 
-            var args = new ItemAppearingEventArgs(item, index);
+            var args = new ItemAppearingEventArgs(item);
             if (item != null && ItemAppearingCommand?.CanExecute(args) == true)
             {
                 ItemAppearingCommand.Execute(args);

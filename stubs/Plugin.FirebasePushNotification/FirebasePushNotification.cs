@@ -1,5 +1,5 @@
-/* Stand-in for Plugin.FirebasePushNotification: a plain stand-in for the device's push service; the
-   host or a test raises its events as the device would. */
+/* Stand-in for Plugin.FirebasePushNotification: a plain stand-in for the device's push service; a test
+   raises its events as the device would. */
 using System;
 using System.Collections.Generic;
 
@@ -19,8 +19,6 @@ namespace Plugin.FirebasePushNotification
         event EventHandler<FirebasePushNotificationDataEventArgs> OnNotificationOpened;
 
         void RaiseTokenRefresh(string token);
-
-        void RaiseNotificationReceived(IDictionary<string, object> data);
 
         void RaiseNotificationOpened(IDictionary<string, object> data);
     }
@@ -55,9 +53,6 @@ namespace Plugin.FirebasePushNotification
 
         public void RaiseTokenRefresh(string token) =>
             OnTokenRefresh?.Invoke(this, new FirebasePushNotificationTokenEventArgs(token));
-
-        public void RaiseNotificationReceived(IDictionary<string, object> data) =>
-            OnNotificationReceived?.Invoke(this, new FirebasePushNotificationDataEventArgs(data));
 
         public void RaiseNotificationOpened(IDictionary<string, object> data) =>
             OnNotificationOpened?.Invoke(this, new FirebasePushNotificationDataEventArgs(data));

@@ -55,9 +55,6 @@ namespace Plugin.Geolocator.Abstractions
 
     public enum ActivityType
     {
-        Other,
-        AutomotiveNavigation,
-        Fitness,
-        OtherNavigation
+        Fitness
     }
 }

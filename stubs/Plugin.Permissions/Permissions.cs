@@ -47,19 +47,12 @@ namespace Plugin.Permissions.Abstractions
 
     public enum Permission
     {
-        Unknown,
-        Calendar,
-        Camera,
-        Contacts,
         Location
     }
 
     public enum PermissionStatus
     {
-        Denied,
-        Disabled,
         Granted,
-        Restricted,
         Unknown
     }
 }

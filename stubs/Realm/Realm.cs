@@ -92,11 +92,7 @@ namespace Realms
         {
             lock (_objects)
             {
-                var list = ListOf(obj.GetType());
-                if (!list.Contains(obj))
-                {
-                    list.Add(obj);
-                }
+                ListOf(obj.GetType()).Add(obj);
             }
             return obj;
         }

@@ -6,10 +6,7 @@ namespace Xamarin.Essentials
 {
     public enum NetworkAccess
     {
-        Unknown,
         None,
-        Local,
-        ConstrainedInternet,
         Internet
     }
 

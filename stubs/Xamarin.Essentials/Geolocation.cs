@@ -8,30 +8,18 @@ namespace Xamarin.Essentials
 {
     public enum GeolocationAccuracy
     {
-        Default,
-        Lowest,
-        Low,
-        Medium,
-        High,
-        Best
+        High
     }
 
     public class GeolocationRequest
     {
         public GeolocationRequest(GeolocationAccuracy accuracy)
-            : this(accuracy, TimeSpan.Zero)
         {
         }
 
         public GeolocationRequest(GeolocationAccuracy accuracy, TimeSpan timeout)
         {
-            DesiredAccuracy = accuracy;
-            Timeout = timeout;
         }
-
-        public GeolocationAccuracy DesiredAccuracy { get; }
-
-        public TimeSpan Timeout { get; }
     }
 
     public class Location

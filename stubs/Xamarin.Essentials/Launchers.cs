@@ -22,10 +22,6 @@ namespace Xamarin.Essentials
 
     public class EmailMessage
     {
-        public string Subject { get; set; }
-
-        public string Body { get; set; }
-
         public List<string> To { get; set; } = new List<string>();
     }
 
@@ -33,7 +29,7 @@ namespace Xamarin.Essentials
     {
         public static Task ComposeAsync(EmailMessage message)
         {
-            Console.WriteLine($"[email] to {string.Join(", ", message.To)}: {message.Subject}");
+            Console.WriteLine($"[email] to {string.Join(", ", message.To)}");
             return Task.CompletedTask;
         }
     }

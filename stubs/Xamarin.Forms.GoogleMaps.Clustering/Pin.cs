@@ -28,34 +28,24 @@ namespace Xamarin.Forms.GoogleMaps
 
     public struct Distance
     {
-        private Distance(double meters)
-        {
-            Meters = meters;
-        }
-
-        public double Meters { get; }
-
         public static Distance FromMeters(double meters)
         {
-            return new Distance(meters);
+            return new Distance();
         }
     }
 
     public class MapSpan
     {
-        private MapSpan(Position center, Distance radius)
+        private MapSpan(Position center)
         {
             Center = center;
-            Radius = radius;
         }
 
         public Position Center { get; }
 
-        public Distance Radius { get; }
-
         public static MapSpan FromCenterAndRadius(Position center, Distance radius)
         {
-            return new MapSpan(center, radius);
+            return new MapSpan(center);
         }
     }
 
@@ -79,16 +69,9 @@ namespace Xamarin.Forms.GoogleMaps
 
     public class MapStyle
     {
-        private MapStyle(string jsonStyle)
-        {
-            JsonStyle = jsonStyle;
-        }
-
-        public string JsonStyle { get; }
-
         public static MapStyle FromJson(string json)
         {
-            return new MapStyle(json);
+            return new MapStyle();
         }
     }
 }

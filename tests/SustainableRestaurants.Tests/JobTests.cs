@@ -363,7 +363,6 @@ namespace SustainableRestaurants.Tests
                 foreach (var line in new[] { "[email] to info@oceanpartner.example", "[email] to info@landpartner.example", "[browser] https://www.oceanpartner.example", "[browser] https://www.landpartner.example", "[share] ", "[browser] https://store.example/", "privacy-policy" })
                     Assert.Contains(line, session.Printed);
 
-                var listPage = home.CurrentPage;
                 Ui(() => home.RefreshCommand.Execute(null));
                 await session.Until(() => !home.IsRefreshing && home.RestaurantsItemsSource.Count == 20, "the list in miles");
                 Assert.EndsWith(" mi", Ui(() => home.RestaurantsItemsSource[0].Distance));

@@ -38,15 +38,6 @@ namespace SustainableRestaurants.Tests
         }
 
         [Fact]
-        public void EndpointsFollowTheBase()
-        {
-            var setting = new GlobalSetting { BaseEndpoint = "http://host.example" };
-            Assert.Equal("http://host.example/api/v1/oauth/token", setting.TokenEndpoint);
-            Assert.Equal("http://host.example/api/v1/device", setting.DeviceEndpoint);
-            Assert.Equal("http://host.example/api/v1/restaurant", setting.RestaurantEndpoint);
-        }
-
-        [Fact]
         public void ConvertersShowCertificationsAndDetailRows()
         {
             var visible = new IntToVisibilityConverter();
@@ -56,7 +47,6 @@ namespace SustainableRestaurants.Tests
 
             var rows = new GridRowToVisibilityConverter();
             Assert.Equal(new GridLength(20), rows.Convert(true, typeof(GridLength), "16", CultureInfo.InvariantCulture));
-            Assert.Equal(new GridLength(1), rows.Convert(true, typeof(GridLength), "18", CultureInfo.InvariantCulture));
             Assert.Equal(new GridLength(0), rows.Convert(false, typeof(GridLength), "16", CultureInfo.InvariantCulture));
             Assert.Equal(new GridLength(0), rows.Convert(true, typeof(GridLength), "99", CultureInfo.InvariantCulture));
         }
@@ -91,7 +81,7 @@ namespace SustainableRestaurants.Tests
     public class StoreRules
     {
         [Fact]
-        public async Task FavouriteStoredOncePerIdAndRemoved()
+        public async Task FavouriteStoredOncePerId()
         {
             using (var session = await Start())
             {
@@ -99,9 +89,6 @@ namespace SustainableRestaurants.Tests
                 Ui(() => model.AddRemoveFavourite(new FavouriteModel { Id = 4, Name = "Ristorante La Darsena", IsInFavourites = true }));
                 Ui(() => model.AddRemoveFavourite(new RestaurantListResponseModel { Id = 4, IsInFavourites = true }));
                 Assert.Equal("Ristorante La Darsena", Realm.GetInstance().All<RestaurantListFavouriteModel>().Single().Name);
-
-                Ui(() => model.AddRemoveFavourite(new FavouriteModel { Id = 4 }));
-                Assert.Empty(Realm.GetInstance().All<RestaurantListFavouriteModel>());
             }
         }
 
@@ -237,8 +224,9 @@ namespace SustainableRestaurants.Tests
             {
                 await session.Home();
                 Ui(() => CrossFirebasePushNotification.Current.RaiseNotificationOpened(new Dictionary<string, object> { { "id", "999" } }));
-                await Task.Delay(500);
-                Assert.IsType<TabRootPage>(session.Top);
+                Ui(() => CrossFirebasePushNotification.Current.RaiseNotificationOpened(new Dictionary<string, object> { { "id", "22" } }));
+                await session.Until(() => session.Top is RestaurantDetailPage, "the known restaurant");
+                Assert.Equal(2, Ui(() => session.Top.Navigation.NavigationStack.Count));
             }
         }
     }

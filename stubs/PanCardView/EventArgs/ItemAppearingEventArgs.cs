@@ -1,16 +1,13 @@
-/* Stand-in for PanCardView's ItemAppearingEventArgs: the item that came into view and its index. */
+/* Stand-in for PanCardView's ItemAppearingEventArgs: the item that came into view. */
 namespace PanCardView.EventArgs
 {
     public class ItemAppearingEventArgs : System.EventArgs
     {
-        public ItemAppearingEventArgs(object item, int index)
+        public ItemAppearingEventArgs(object item)
         {
             Item = item;
-            Index = index;
         }
 
         public object Item { get; }
-
-        public int Index { get; }
     }
 }

@@ -1,6 +1,6 @@
 /*
- * Calls the Places web service: suggestions for a typed text, and the details (name and
- * coordinates) of a suggested place. BaseUrl is a setting, so the service can be pointed elsewhere.
+ * Calls the Places web service: suggestions for a typed text, and the coordinates of a suggested
+ * place. BaseUrl is a setting, so the service can be pointed elsewhere.
  * A failed call gives null.
  */
 using System;
@@ -33,7 +33,6 @@ namespace SustainableRestaurants.Pages.UserControls.PlacesSearchBar
                 return null;
             return new Place
             {
-                Name = (string)result["name"],
                 Latitude = (double?)result["geometry"]?["location"]?["lat"],
                 Longitude = (double?)result["geometry"]?["location"]?["lng"]
             };
@@ -54,9 +53,6 @@ namespace SustainableRestaurants.Pages.UserControls.PlacesSearchBar
 
     public class AutoCompleteResult
     {
-        [JsonProperty("status")]
-        public string Status { get; set; }
-
         [JsonProperty("predictions")]
         public List<AutoCompletePrediction> AutoCompletePlaces { get; set; } = new List<AutoCompletePrediction>();
     }
@@ -75,8 +71,6 @@ namespace SustainableRestaurants.Pages.UserControls.PlacesSearchBar
     /// </summary>
     public class Place
     {
-        public string Name { get; set; }
-
         public double? Latitude { get; set; }
 
         public double? Longitude { get; set; }
