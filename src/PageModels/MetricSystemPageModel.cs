@@ -44,7 +44,7 @@ namespace SustainableRestaurants.PageModels
             };
             ListItemsSource.Add(model2);
             actualUseMiles = GetUseMiles();
-            if (GetUseMiles())
+            if (actualUseMiles)
             {
                 model.IsSelected = false;
                 model2.IsSelected = true;
