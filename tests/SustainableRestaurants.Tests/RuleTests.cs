@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
 using Plugin.FirebasePushNotification;
 using Realms;
 using SustainableRestaurants.Converters;
@@ -34,6 +35,21 @@ namespace SustainableRestaurants.Tests
             {
                 Assert.Null(await provider.GetAsync<List<RestaurantListResponseModel>>(session.Url + "/nowhere"));
                 Assert.Null(await Places.GetPlace("no-such-place", "", null));
+            }
+
+            var refusing = WebApplication.Create(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default=Warning" });
+            refusing.Run(context => { context.Response.StatusCode = 401; return Task.CompletedTask; });
+            await refusing.StartAsync();
+            try
+            {
+                GlobalSetting.Instance.BaseEndpoint = refusing.Urls.First();
+                var token = provider.PostAsync<UserAccessTokenModel, GetAccessTokenModel>(GlobalSetting.Instance.TokenEndpoint, new GetAccessTokenModel());
+                Assert.Same(token, await Task.WhenAny(token, Task.Delay(5000)));
+                Assert.Null(await token);
+            }
+            finally
+            {
+                await refusing.StopAsync();
             }
         }
 

@@ -2,9 +2,9 @@
  * Sends JSON requests to the backend over one shared HttpClient and turns the replies into typed
  * models with Newtonsoft.Json. Each verb method first rebuilds the default headers through
  * CreateHttpClient and serializes the body with the shared settings. For GET, POST and PUT, a 401
- * reply triggers RefreshToken, and the same request is then sent once more. RefreshToken itself
- * goes through PostAsync against the token endpoint, saves the new token to SecureStorage and puts
- * it on the client's headers, so the retry carries it.
+ * reply to anything but a token request triggers RefreshToken, and the same request is then sent
+ * once more. RefreshToken itself goes through PostAsync against the token endpoint, saves the new
+ * token to SecureStorage and puts it on the client's headers, so the retry carries it.
  * Every failure is caught, so callers get default(TResult), usually null, or false from
  * DeleteAsync, rather than an exception.
  */
@@ -104,7 +104,9 @@ namespace SustainableRestaurants.Services.RequestProviders
 
                 var response = await client.PostAsync(uri, content);
 
-                if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
+                // A token request is not renewed: the renewal is a token request itself, so a 401
+                // to it would renew again without end.
+                if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized && !(data is GetAccessTokenModel))
                 {
                     await RefreshToken();
                     response = await client.PostAsync(uri, content);
