@@ -1564,6 +1564,13 @@ namespace SustainableRestaurants.PageModels
                             searchRestaurantModel.Page = page;
                             var restaurants = await _restaurantService.SearchRestaurantAsync(searchRestaurantModel, await GetLocalAccessToken());
 
+                            // A failed request loaded nothing, so the next load-more asks for the
+                            // same page again.
+                            if (restaurants == null)
+                            {
+                                page--;
+                            }
+
                             if (restaurants != null && restaurants.Count > 0)
                             {
                                 foreach (var item in restaurants)
@@ -1622,6 +1629,11 @@ namespace SustainableRestaurants.PageModels
                             };
 
                             var restaurants = await GetListResults(restaurantListModel);
+                            if (restaurants == null)
+                            {
+                                page--;
+                            }
+
                             if (restaurants != null && restaurants.Count > 0)
                             {
                                 foreach (var item in restaurants)
@@ -1660,7 +1672,11 @@ namespace SustainableRestaurants.PageModels
                             }
                         }
                     }
-                    catch (Exception) { }
+                    catch (Exception)
+                    {
+                        // Nothing was loaded, so the next load-more asks for the same page again.
+                        page--;
+                    }
                 });
             }
         }
@@ -2053,6 +2069,7 @@ namespace SustainableRestaurants.PageModels
             base.ViewIsDisappearing(sender, e);
 
             MessagingCenter.Unsubscribe<RestaurantViewCell, RestaurantListResponseModel>(this, "MessFavourites");
+            MessagingCenter.Unsubscribe<RestaurantView, RestaurantListResponseModel>(this, "MessFavourites");
         }
 
         /// <summary>
@@ -2479,6 +2496,8 @@ namespace SustainableRestaurants.PageModels
                 searchRestaurantModel = null;
                 NameSearchText = "";
                 AddressSearchText = "";
+                autocompleteLatitude = "";
+                autocompleteLongitude = "";
 
                 selectedFilter = EFilter.All;
 
@@ -2840,8 +2859,9 @@ namespace SustainableRestaurants.PageModels
         private async void Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
             // async void because this is an event handler; UpdateLocation catches its own
-            // failures.
-            await UpdateLocation();
+            // failures. The timer fires on a pool thread, and the update sets map properties, so it
+            // runs on the main thread.
+            await Device.InvokeOnMainThreadAsync(UpdateLocation);
         }
 
         private async Task HandleNotification(IDictionary<string, object> data)
@@ -2889,8 +2909,8 @@ namespace SustainableRestaurants.PageModels
 				UpdateLocationModel updateLocationModel = new UpdateLocationModel
 				{
 					DeviceId = await GetDeviceIdAsync(),
-					Latitude = actPosition.Latitude.ToString(),
-					Longitude = actPosition.Longitude.ToString()
+					Latitude = actPosition.Latitude.ToString(CultureInfo.InvariantCulture),
+					Longitude = actPosition.Longitude.ToString(CultureInfo.InvariantCulture)
 				};
 
 				// Stored in dot-decimal form so it can be sent as-is in later requests.
@@ -3005,11 +3025,11 @@ namespace SustainableRestaurants.PageModels
 
         /// <summary>
         /// Swaps each pin icon between its small and big form. Unknown ids, such as the placeholder
-        /// pin, are left unchanged.
+        /// pin, and the missing icon of a restaurant with no certification are left unchanged.
         /// </summary>
         private void UpdatePinIcon(Pin pin)
         {
-            switch (pin.Icon.Id)
+            switch (pin.Icon?.Id)
             {
                 case "sea.png":
                     {

@@ -164,10 +164,10 @@ public static class BackendServer
         return app;
     }
 
-    /// <summary>Reads "45.46" or "45,46"; null unless both coordinates parse.</summary>
+    /// <summary>Reads the dot form "45.46"; null unless both coordinates parse.</summary>
     static (double Lat, double Lon)? Point(string? lat, string? lon) =>
-        double.TryParse(lat?.Trim().Replace(',', '.'), NumberStyles.Float, Inv, out var a)
-        && double.TryParse(lon?.Trim().Replace(',', '.'), NumberStyles.Float, Inv, out var b) ? (a, b) : null;
+        double.TryParse(lat?.Trim(), NumberStyles.Float, Inv, out var a)
+        && double.TryParse(lon?.Trim(), NumberStyles.Float, Inv, out var b) ? (a, b) : null;
 
     static double Km(double lat1, double lon1, double lat2, double lon2)
     {

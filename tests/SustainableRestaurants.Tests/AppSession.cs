@@ -1,7 +1,7 @@
 /*
  * Test harness: starts the stand-in server in process, gives the device an empty data folder and
  * its settings, starts App on the headless platform, and drives it on its main thread as a user's
- * taps do. What the app printed (device stand-ins, alerts) is captured.
+ * taps do. What the app printed (device stand-ins, alerts, errors on the main thread) is captured.
  */
 using System;
 using System.IO;
@@ -39,6 +39,7 @@ namespace SustainableRestaurants.Tests
         static AppSession()
         {
             Console.SetOut(syncOutput);
+            Console.SetError(syncOutput);
             HeadlessPlatform.Init();
         }
 

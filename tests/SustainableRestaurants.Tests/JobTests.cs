@@ -104,7 +104,12 @@ namespace SustainableRestaurants.Tests
             using (var session = await Start())
             {
                 var home = await session.Home();
+                var page = typeof(RestaurantListPageModel).GetField("page", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 
+                GlobalSetting.Instance.BaseEndpoint = "http://127.0.0.1:1";
+                Ui(() => home.BtnLoadMoreRestaurantsCommand.Execute(null));
+                await session.Until(() => (int)page.GetValue(home) == 1, "the failed page given back");
+                GlobalSetting.Instance.BaseEndpoint = session.Url;
                 Ui(() => home.BtnLoadMoreRestaurantsCommand.Execute(null));
                 await session.Until(() => home.RestaurantsItemsSource.Count == 30, "the second page");
                 Assert.False(home.IsBtnLoadMoreListVisible);
@@ -171,6 +176,15 @@ namespace SustainableRestaurants.Tests
                 await session.Until(() => home.RestaurantsItemsSource.Count == 4, "the restaurants of Torino");
                 Assert.Equal("Ristorante Mole", Ui(() => home.RestaurantsItemsSource[0].Name));
                 Assert.False(home.IsAutocompleteViewVisible);
+
+                Ui(() => home.GeolocateTappedCommand.Execute(null));
+                await session.Until(() => home.Map.VisibleRegion.Center.Latitude == 45.4642, "the camera on the user");
+                Ui(() => home.Map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(45.4642, 9.19), Distance.FromMeters(1000))));
+                Ui(() => home.BtnLoadMoreCommand.Execute(null));
+                await session.Until(() => home.RestaurantsItemsSource.Count == 20, "the restaurants around the camera");
+                Ui(() => home.BtnLoadMoreRestaurantsCommand.Execute(null));
+                await session.Until(() => home.RestaurantsItemsSource.Count == 30, "the next page");
+                Assert.Equal(30, Ui(() => home.RestaurantsItemsSource.Select(r => r.Id).Distinct().Count()));
 
                 Ui(() => home.AddressSearchText = "To");
                 Ui(() => home.SearchCityCommand.Execute(null));

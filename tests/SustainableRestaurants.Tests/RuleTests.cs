@@ -180,6 +180,7 @@ namespace SustainableRestaurants.Tests
                 Ui(() => home.SearchViewSelectedItem = home.SearchViewItemsSource.Single());
                 await session.Until(() => home.RestaurantsItemsSource.Count == 3, "the replayed place");
                 Assert.Equal("Genova", home.AddressSearchText);
+                Assert.DoesNotContain("NullReferenceException", session.Printed);
             }
         }
 
