@@ -125,13 +125,16 @@ namespace SustainableRestaurants.PageModels
         }
 
         /// <summary>
-        /// Loads favourites from Realm, drops those the server no longer reports, rebuilds the list
-        /// and then listens for add/remove messages from restaurant cells. Any exception is
+        /// Listens for add/remove messages from restaurant cells, then loads favourites from Realm,
+        /// drops those the server no longer reports and rebuilds the list. Any exception is
         /// swallowed, so a failed check leaves the list as it was.
         /// </summary>
         protected override async void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
+            // Subscribed on every appearance and removed in ViewIsDisappearing, so only one
+            // handler is live while the page is shown.
+            MessagingCenter.Subscribe<RestaurantViewCell, FavouriteModel>(this, "MessFavourites", (arg1, arg2) => { AddRemoveFavourite(arg2); });
             try
             {
                 //Get favourites
@@ -181,9 +184,6 @@ namespace SustainableRestaurants.PageModels
                 {
                     IsListVisible = false;
                 }
-                // Subscribed on every appearance and removed in ViewIsDisappearing, so only one
-                // handler is live while the page is shown.
-                MessagingCenter.Subscribe<RestaurantViewCell, FavouriteModel>(this, "MessFavourites", (arg1, arg2) => { AddRemoveFavourite(arg2); });
             }
             catch (Exception)
             {
