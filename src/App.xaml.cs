@@ -28,7 +28,7 @@ namespace SustainableRestaurants
 
             RegisterDependencies();
 
-            MainPage = (FreshNavigationContainer)InitPage();
+            MainPage = InitPage();
         }
 
         // MARK: - FUNCTIONS

@@ -250,7 +250,7 @@ namespace SustainableRestaurants.PageModels
             }
         }
 
-        private SustainableRestaurants.Models.RemoteModels.RestaurantDetailsResponseModel currentItem;
+        private RestaurantDetailsResponseModel currentItem;
 
         private bool isTripAdvVisible;
         public bool IsTripAdvVisible

@@ -252,7 +252,7 @@ namespace SustainableRestaurants.PageModels
                     // RestaurantSelectedItem, which pushes null back to the view and clears the
                     // row highlight.
                     restaurantSelectedItem = null;
-                    ((Command)RestaurantSelected).Execute(value);
+                    RestaurantSelected.Execute(value);
                 }
             }
         }
@@ -379,7 +379,7 @@ namespace SustainableRestaurants.PageModels
                     // Cleared before executing, so the same history entry can be chosen twice in a
                     // row.
                     searchViewSelectedItem = null;
-                    ((Command)SearchViewSelected).Execute(value);
+                    SearchViewSelected.Execute(value);
                 }
             }
         }
@@ -552,7 +552,7 @@ namespace SustainableRestaurants.PageModels
                     // Cleared before executing, so choosing the same suggestion again still fires
                     // the command.
                     autocompleteSelectedItem = null;
-                    ((Command)AutocompleteSelected).Execute(value);
+                    AutocompleteSelected.Execute(value);
                 }
             }
         }
@@ -751,7 +751,7 @@ namespace SustainableRestaurants.PageModels
                         }
                         else
                         {
-                            await LoadForAutocomplete((double)place.Latitude.Value, (double)place.Longitude.Value);
+                            await LoadForAutocomplete(place.Latitude.Value, place.Longitude.Value);
                         }
                     }
 
@@ -3132,7 +3132,7 @@ namespace SustainableRestaurants.PageModels
                 var actPosition = await Geolocation.GetLocationAsync(new GeolocationRequest(GeolocationAccuracy.High));
                 if (actPosition != null)
                 {
-                    System.Console.WriteLine(
+                    Console.WriteLine(
                         $"Latitude: {actPosition.Latitude}, Longitude: {actPosition.Longitude}, Altitude: {actPosition.Altitude}");
                     var position = new Position(actPosition.Latitude, actPosition.Longitude);
                     Map.MoveToRegion(MapSpan.FromCenterAndRadius(
