@@ -45,7 +45,7 @@ namespace SustainableRestaurants.PageModels
                         var uri = new Uri("https://sea-certification.example");
                         await OpenBrowser(uri);
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                             UserDialogs.Instance.Alert(AppResources.LblAlertUrlNotValid, AppResources.LblAlertWarning, "OK");
                             return;
@@ -67,7 +67,7 @@ namespace SustainableRestaurants.PageModels
                         var uri = new Uri("https://www.earth-certification.example");
                         await OpenBrowser(uri);
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                             UserDialogs.Instance.Alert(AppResources.LblAlertUrlNotValid, AppResources.LblAlertWarning, "OK");
                             return;

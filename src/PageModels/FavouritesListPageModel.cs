@@ -156,12 +156,11 @@ namespace SustainableRestaurants.PageModels
                         Favourites = Favourites
                     };
                     var res = await _userService.CheckFavouritesAsync(checkFavouritesModel, await GetLocalAccessToken(), GetUserID());
-                    var tempList = res;
                     // Removal only happens when the server returns a non-empty list; a null
                     // response or an empty list keeps every local favourite.
-                    if (tempList != null && tempList.Favourites != null && tempList.Favourites.Count > 0)
+                    if (res != null && res.Favourites != null && res.Favourites.Count > 0)
                     {
-                        var itemsForRemove = temprestaurants.Where(o => !tempList.Favourites.Contains(o.Id)).ToList();
+                        var itemsForRemove = temprestaurants.Where(o => !res.Favourites.Contains(o.Id)).ToList();
                         if (itemsForRemove != null && itemsForRemove.Count > 0)
                         {
                             foreach (var item in itemsForRemove)

@@ -240,7 +240,7 @@ namespace SustainableRestaurants.PageModels
                         // not split latitude from longitude.
                         Device.OpenUri(new Uri(string.Format("https://www.google.com/maps/search/?api=1&query={0},{1}", Latitude.ToString().Replace(",", "."), Longitude.ToString().Replace(",", "."))));
                     }
-                    catch (Exception e)
+                    catch (Exception)
                     {
                         await CoreMethods.DisplayAlert(AppResources.LblAlertWarning, AppResources.AlertErrorOpeningMap, "OK");
                     }
@@ -350,7 +350,7 @@ namespace SustainableRestaurants.PageModels
                         Uri uri = new Uri(WebSite);
                         await OpenBrowser(uri);
                     }
-                    catch (Exception e)
+                    catch (Exception)
                     {
                         UserDialogs.Instance.Alert(AppResources.LblAlertUrlNotValid, AppResources.LblAlertWarning, "OK");
                     }
@@ -375,10 +375,10 @@ namespace SustainableRestaurants.PageModels
                            PhoneDialer.Open(PhoneNumber);
                         }
                     }
-                    catch (FeatureNotSupportedException fbsEx)
+                    catch (FeatureNotSupportedException)
                     {
                     }
-                    catch (Exception e)
+                    catch (Exception)
                     {
                     }
 
@@ -397,7 +397,7 @@ namespace SustainableRestaurants.PageModels
                         Uri uri = new Uri(TripadvisorLink);
                         await OpenBrowser(uri);
                     }
-                    catch (Exception e)
+                    catch (Exception)
                     {
                         UserDialogs.Instance.Alert(AppResources.LblAlertUrlNotValid, AppResources.LblAlertWarning, "OK");
                     }
@@ -419,7 +419,7 @@ namespace SustainableRestaurants.PageModels
                         Uri uri = new Uri(DeliveryLink);
                         await OpenBrowser(uri);
                     }
-                    catch (Exception e)
+                    catch (Exception)
                     {
                         UserDialogs.Instance.Alert(AppResources.LblAlertUrlNotValid, AppResources.LblAlertWarning, "OK");
                     }
@@ -543,7 +543,7 @@ namespace SustainableRestaurants.PageModels
                 LblTitlePage = restaurantDetailsResponseModel.Name;
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
 

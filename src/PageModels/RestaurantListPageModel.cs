@@ -2885,7 +2885,6 @@ namespace SustainableRestaurants.PageModels
 
                 if (restaurant != null)
                 {
-                    restaurant.Distance = restaurant.Distance;
                     await CoreMethods.PushPageModel<RestaurantDetailPageModel>(restaurant);
                 }
             }
@@ -2893,9 +2892,7 @@ namespace SustainableRestaurants.PageModels
 
         public async Task<List<RestaurantListResponseModel>> GetListResults(RestaurantListModel restaurantListModel)
         {
-			List<RestaurantListResponseModel> temp = null;
-            temp = await _restaurantService.GetRestaurantListAsync(restaurantListModel, await GetLocalAccessToken());
-			return temp;
+            return await _restaurantService.GetRestaurantListAsync(restaurantListModel, await GetLocalAccessToken());
         }
 
 		private async Task UpdateLocation()
@@ -3076,11 +3073,9 @@ namespace SustainableRestaurants.PageModels
             }
         }
 
-        public void NewSetMapPins(RestaurantListResponseModel item)
+        public void NewSetMapPins(RestaurantListResponseModel restListRespModel)
         {
             BitmapDescriptor icon = null;
-
-            var restListRespModel = item;
 
             // Icon priority: gold, then both certifications, then earth, then sea. A restaurant
             // with none gets a null icon.

@@ -73,7 +73,7 @@ namespace SustainableRestaurants.Services.RequestProviders
                 var serialized = await response.Content.ReadAsStringAsync();
                 result = JsonConvert.DeserializeObject<TResult>(serialized, _serializerSettings);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
@@ -95,7 +95,6 @@ namespace SustainableRestaurants.Services.RequestProviders
                     AddHeaderParameter(client, header);
                 }
 
-                var serializedStaff = JsonConvert.SerializeObject(data, _serializerSettings);
 
                 // The same content object is sent again by the retry below.
                 var content = new StringContent(JsonConvert.SerializeObject(data, _serializerSettings));
@@ -115,7 +114,7 @@ namespace SustainableRestaurants.Services.RequestProviders
                 var serialized = await response.Content.ReadAsStringAsync();
                 result = JsonConvert.DeserializeObject<TResult>(serialized, _serializerSettings);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
@@ -150,7 +149,7 @@ namespace SustainableRestaurants.Services.RequestProviders
                 var serialized = await response.Content.ReadAsStringAsync();
                 result = JsonConvert.DeserializeObject<TResult>(serialized, _serializerSettings);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
@@ -174,7 +173,7 @@ namespace SustainableRestaurants.Services.RequestProviders
                 }
                 return false;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return false;
             }
@@ -226,7 +225,6 @@ namespace SustainableRestaurants.Services.RequestProviders
                     AddHeaderParameter(client, header);
                 }
                 
-                var serializedStaff = JsonConvert.SerializeObject(data, _serializerSettings);
 
                 var content = new StringContent(JsonConvert.SerializeObject(data, _serializerSettings));
 
@@ -239,7 +237,7 @@ namespace SustainableRestaurants.Services.RequestProviders
                 var serialized = await (await client.SendAsync(request)).Content.ReadAsStringAsync();
                 result = JsonConvert.DeserializeObject<TResult>(serialized, _serializerSettings);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 _serializerSettings.NullValueHandling = NullValueHandling.Ignore;
             }
@@ -289,7 +287,7 @@ namespace SustainableRestaurants.Services.RequestProviders
                     
 
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                 }
                
