@@ -16,6 +16,7 @@ using SustainableRestaurants.Services.RestaurantServices;
 using SustainableRestaurants.Services.UserServices;
 using SustainableRestaurants.Services.RequestProviders;
 using SustainableRestaurants.Models;
+using SustainableRestaurants.Utils;
 using System.Collections.Generic;
 
 namespace SustainableRestaurants
@@ -46,7 +47,7 @@ namespace SustainableRestaurants
             // Italian, the coordinates are read incorrectly --> map crash --> red screen of death in Xamarin
             SetAppLanguage();
 
-            if (Preferences.Get("showTutorial", true))
+            if (Preferences.Get(GlobalConstants.TUTORIAL_PREFERENCES, true))
                 return new FreshNavigationContainer(FreshPageModelResolver.ResolvePageModel<TutorialPageModel>(), "Main");
             else
                 return new FreshNavigationContainer(FreshPageModelResolver.ResolvePageModel<TabRootPageModel>());
@@ -81,14 +82,14 @@ namespace SustainableRestaurants
 
         private void SetAppLanguage()
         {
-            string language = Preferences.Get("language", "");
+            string language = Preferences.Get(GlobalConstants.PREFERENCES_LANGUAGE_KEY, "");
 
-            if (language == "en")
+            if (language == GlobalConstants.PREFERENCES_LANGUAGE_KEY_ENG)
             {
                 CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("en");
                 CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("en");
             }
-            else if (language == "it")
+            else if (language == GlobalConstants.PREFERENCES_LANGUAGE_KEY_ITA)
             {
                 CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("it");
                 CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("it");
@@ -97,13 +98,13 @@ namespace SustainableRestaurants
             {
                 if (CultureInfo.CurrentCulture.TwoLetterISOLanguageName.ToLowerInvariant() == "it")
                 {
-                    Preferences.Remove("language");
-                    Preferences.Set("language", "it");
+                    Preferences.Remove(GlobalConstants.PREFERENCES_LANGUAGE_KEY);
+                    Preferences.Set(GlobalConstants.PREFERENCES_LANGUAGE_KEY, GlobalConstants.PREFERENCES_LANGUAGE_KEY_ITA);
                 }
                 else if (CultureInfo.CurrentCulture.TwoLetterISOLanguageName.ToLowerInvariant() == "en")
                 {
-                    Preferences.Remove("language");
-                    Preferences.Set("language", "en");
+                    Preferences.Remove(GlobalConstants.PREFERENCES_LANGUAGE_KEY);
+                    Preferences.Set(GlobalConstants.PREFERENCES_LANGUAGE_KEY, GlobalConstants.PREFERENCES_LANGUAGE_KEY_ENG);
                 }
             }
         }

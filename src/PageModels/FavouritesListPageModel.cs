@@ -5,6 +5,7 @@ using SustainableRestaurants.Pages.UserControls;
 using SustainableRestaurants.PageModels.BasePageModels;
 using SustainableRestaurants.Services.RestaurantServices;
 using SustainableRestaurants.Services.UserServices;
+using SustainableRestaurants.Utils;
 using System;
 using System.Collections.ObjectModel;
 using Xamarin.Essentials;
@@ -134,7 +135,7 @@ namespace SustainableRestaurants.PageModels
             base.ViewIsAppearing(sender, e);
             // Subscribed on every appearance and removed in ViewIsDisappearing, so only one
             // handler is live while the page is shown.
-            MessagingCenter.Subscribe<RestaurantViewCell, FavouriteModel>(this, "MessFavourites", (arg1, arg2) => { AddRemoveFavourite(arg2); });
+            MessagingCenter.Subscribe<RestaurantViewCell, FavouriteModel>(this, GlobalConstants.MESSAGE_ADD_REMOVE_FAVOURITES, (arg1, arg2) => { AddRemoveFavourite(arg2); });
             try
             {
                 //Get favourites
@@ -193,7 +194,7 @@ namespace SustainableRestaurants.PageModels
         protected override void ViewIsDisappearing(object sender, EventArgs e)
         {
             base.ViewIsDisappearing(sender, e);
-            MessagingCenter.Unsubscribe<RestaurantViewCell, FavouriteModel>(this, "MessFavourites");
+            MessagingCenter.Unsubscribe<RestaurantViewCell, FavouriteModel>(this, GlobalConstants.MESSAGE_ADD_REMOVE_FAVOURITES);
         }
 
         /// <summary>

@@ -82,7 +82,7 @@ namespace SustainableRestaurants.PageModels
                 return new Command<LMSModel>((s) =>
                 {
                     //Send message
-                    MessagingCenter.Send(this, "LanguageSelected", s);
+                    MessagingCenter.Send(this, GlobalConstants.MESSAGE_LANGUAGE_SELECTED, s);
                     RaisePropertyChanged(nameof(ListSelectedItem));
                 });
             }
@@ -118,7 +118,7 @@ namespace SustainableRestaurants.PageModels
                     // AppResources as loaded when the page was built.
                     if (_selectedLanguage == AppResources.LblLanguageIta)
                     {
-                        Preferences.Remove("language"); Preferences.Set("language", "it");
+                        Preferences.Remove(GlobalConstants.PREFERENCES_LANGUAGE_KEY); Preferences.Set(GlobalConstants.PREFERENCES_LANGUAGE_KEY, GlobalConstants.PREFERENCES_LANGUAGE_KEY_ITA);
                         req.Language = "it";
                         // Invalidating the resource loader and setting both default cultures lets
                         // new threads and views use the new language.
@@ -128,7 +128,7 @@ namespace SustainableRestaurants.PageModels
                     }
                     else if (_selectedLanguage == AppResources.LblLanguageEng)
                     {
-                        Preferences.Remove("language"); Preferences.Set("language", "en");
+                        Preferences.Remove(GlobalConstants.PREFERENCES_LANGUAGE_KEY); Preferences.Set(GlobalConstants.PREFERENCES_LANGUAGE_KEY, GlobalConstants.PREFERENCES_LANGUAGE_KEY_ENG);
                         req.Language = "en";
                         ResourceLoader.Instance.Invalidate(new CultureInfo("en"));
                         CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("en");
@@ -148,14 +148,14 @@ namespace SustainableRestaurants.PageModels
         /// </summary>
         private void SetUpLanguage(LMSModel lMSModel, LMSModel lMSModel2)
         {
-            if (GetLanguage() == "it")
+            if (GetLanguage() == GlobalConstants.PREFERENCES_LANGUAGE_KEY_ITA)
             {
                 _selectedLanguage = AppResources.LblLanguageIta;
                 ListSelectedItem = lMSModel;
                 lMSModel.IsSelected = true;
                 lMSModel2.IsSelected = false;
                 // Sent without a model, unlike the message from ListSelectedItemCommand.
-                MessagingCenter.Send(this, "LanguageSelected");
+                MessagingCenter.Send(this, GlobalConstants.MESSAGE_LANGUAGE_SELECTED);
             }
             else
             {
@@ -163,7 +163,7 @@ namespace SustainableRestaurants.PageModels
                 ListSelectedItem = lMSModel2;
                 lMSModel.IsSelected = false;
                 lMSModel2.IsSelected = true;
-                MessagingCenter.Send(this, "LanguageSelected");
+                MessagingCenter.Send(this, GlobalConstants.MESSAGE_LANGUAGE_SELECTED);
             }
         }
     }

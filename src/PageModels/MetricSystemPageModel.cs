@@ -3,6 +3,7 @@ using SustainableRestaurants.Models.LocalModels;
 using SustainableRestaurants.Models.RemoteModels;
 using SustainableRestaurants.PageModels.BasePageModels;
 using SustainableRestaurants.Services.UserServices;
+using SustainableRestaurants.Utils;
 using System.Collections.ObjectModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -101,7 +102,7 @@ namespace SustainableRestaurants.PageModels
                 return new Command<LMSModel>(s =>
                 {
                     //Send message
-                    MessagingCenter.Send(this, "MetricSystemSelected", s);
+                    MessagingCenter.Send(this, GlobalConstants.MESSAGE_METRIC_SYSTEM_SELECTED, s);
                     RaisePropertyChanged(nameof(ListSelectedItem));
                 });
             }
@@ -125,7 +126,7 @@ namespace SustainableRestaurants.PageModels
                     if (response != null)
                     {
                         // Stored as "true" or "false" in lower case.
-                        Preferences.Set("useMiles", actualUseMiles.ToString().ToLowerInvariant());
+                        Preferences.Set(GlobalConstants.PREFERENCES_USE_MILES, actualUseMiles.ToString().ToLowerInvariant());
                     }
                     // The response goes back to the previous page even when it is null.
                     await CoreMethods.PopPageModel(response, false, true);

@@ -7,6 +7,7 @@ using Xamarin.Forms.GoogleMaps.Clustering;
 using SustainableRestaurants.Models.LocalModels;
 using FFImageLoading.Forms;
 using SustainableRestaurants.Resx;
+using SustainableRestaurants.Utils;
 using Acr.UserDialogs;
 using Xamarin.Essentials;
 using Plugin.FirebasePushNotification;
@@ -511,7 +512,7 @@ namespace SustainableRestaurants.PageModels
                 FOECertificationNumber = restaurantDetailsResponseModel.FoeCertification;
                 // Only the "it" language code picks the Italian text. Every other language falls
                 // back to English.
-                if (GetLanguage() == "it")
+                if (GetLanguage() == GlobalConstants.PREFERENCES_LANGUAGE_KEY_ITA)
                     Description = restaurantDetailsResponseModel.DescIta;
                 else
                     Description = restaurantDetailsResponseModel.DescEng;

@@ -648,7 +648,7 @@ namespace SustainableRestaurants.PageModels
                         autocompleteLatitude = place.Latitude.ToString().Replace(",", ".");
                         autocompleteLongitude = place.Longitude.ToString().Replace(",", ".");
 
-                        MessagingCenter.Send(this, "SearchCity");
+                        MessagingCenter.Send(this, GlobalConstants.MESSAGE_SEARCH_CITY);
 
                         // With a name typed, the name is searched around the chosen place. Without
                         // one, every restaurant around the place is loaded instead.
@@ -1036,7 +1036,7 @@ namespace SustainableRestaurants.PageModels
                     }
 
                     // Tells the page that a filter was tapped.
-                    MessagingCenter.Send(this, "FilterTapped");
+                    MessagingCenter.Send(this, GlobalConstants.MESSAGE_FILTER_TAPPED);
                 });
             }
         }
@@ -1054,7 +1054,7 @@ namespace SustainableRestaurants.PageModels
                         FOSTapped();
                     }
 
-                    MessagingCenter.Send(this, "FilterTapped");
+                    MessagingCenter.Send(this, GlobalConstants.MESSAGE_FILTER_TAPPED);
                 });
             }
         }
@@ -1072,7 +1072,7 @@ namespace SustainableRestaurants.PageModels
                         FOETapped();
                     }
 
-                    MessagingCenter.Send(this, "FilterTapped");
+                    MessagingCenter.Send(this, GlobalConstants.MESSAGE_FILTER_TAPPED);
                 });
             }
         }
@@ -1090,7 +1090,7 @@ namespace SustainableRestaurants.PageModels
                         GoldTapped();
                     }
 
-                    MessagingCenter.Send(this, "FilterTapped");
+                    MessagingCenter.Send(this, GlobalConstants.MESSAGE_FILTER_TAPPED);
                 });
             }
         }
@@ -1184,7 +1184,7 @@ namespace SustainableRestaurants.PageModels
                 return new Command<SearchViewModel>((s) =>
                 {
                     // Tells the page that a search is starting.
-                    MessagingCenter.Send(this, "SearchRestaurant");
+                    MessagingCenter.Send(this, GlobalConstants.MESSAGE_SEARCH_RESTAURANT);
                     // Raised after the setter cleared the field, so the history row is deselected.
                     RaisePropertyChanged("SearchViewSelectedItem");
 
@@ -1209,7 +1209,7 @@ namespace SustainableRestaurants.PageModels
                     // A null search model makes load-more and refresh use the plain nearby list
                     // endpoint.
                     searchRestaurantModel = null;
-                    MessagingCenter.Send(this, "SearchRestaurant");
+                    MessagingCenter.Send(this, GlobalConstants.MESSAGE_SEARCH_RESTAURANT);
                     selectedFilter = EFilter.All;
                     IsSearchViewVisible = false;
                     InitBtns();
@@ -1940,7 +1940,7 @@ namespace SustainableRestaurants.PageModels
 
             // Once the user closes the info frame, the choice is kept in Preferences so it stays
             // hidden.
-            if (Preferences.Get("closeFrame", false))
+            if (Preferences.Get(GlobalConstants.PREFERENCES_CLOSE_FRAME_KEY, false))
             {
                 IsFrameVisible = false;
             }
@@ -1979,12 +1979,12 @@ namespace SustainableRestaurants.PageModels
 
             // Favourite toggles can come from list cells and from map carousel cards, so both
             // senders are handled.
-            MessagingCenter.Subscribe<RestaurantViewCell, RestaurantListResponseModel>(this, "MessFavourites", (arg1, arg2) =>
+            MessagingCenter.Subscribe<RestaurantViewCell, RestaurantListResponseModel>(this, GlobalConstants.MESSAGE_ADD_REMOVE_FAVOURITES, (arg1, arg2) =>
             {
                 AddRemoveFavourite(arg2);
             });
 
-            MessagingCenter.Subscribe<RestaurantView, RestaurantListResponseModel>(this, "MessFavourites", (arg1, arg2) =>
+            MessagingCenter.Subscribe<RestaurantView, RestaurantListResponseModel>(this, GlobalConstants.MESSAGE_ADD_REMOVE_FAVOURITES, (arg1, arg2) =>
             {
                 AddRemoveFavourite(arg2);
             });
@@ -2068,8 +2068,8 @@ namespace SustainableRestaurants.PageModels
         {
             base.ViewIsDisappearing(sender, e);
 
-            MessagingCenter.Unsubscribe<RestaurantViewCell, RestaurantListResponseModel>(this, "MessFavourites");
-            MessagingCenter.Unsubscribe<RestaurantView, RestaurantListResponseModel>(this, "MessFavourites");
+            MessagingCenter.Unsubscribe<RestaurantViewCell, RestaurantListResponseModel>(this, GlobalConstants.MESSAGE_ADD_REMOVE_FAVOURITES);
+            MessagingCenter.Unsubscribe<RestaurantView, RestaurantListResponseModel>(this, GlobalConstants.MESSAGE_ADD_REMOVE_FAVOURITES);
         }
 
         /// <summary>

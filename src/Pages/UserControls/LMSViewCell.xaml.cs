@@ -1,5 +1,6 @@
 using SustainableRestaurants.Models.LocalModels;
 using SustainableRestaurants.PageModels;
+using SustainableRestaurants.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -24,7 +25,7 @@ namespace SustainableRestaurants.Pages.UserControls
             base.OnAppearing();
             // Every visible cell receives the same message: the matching Id shows its checkmark,
             // all others hide theirs, leaving one row checked.
-            MessagingCenter.Subscribe<LanguagesPageModel, LMSModel>(this, "LanguageSelected", (obj, s) =>
+            MessagingCenter.Subscribe<LanguagesPageModel, LMSModel>(this, GlobalConstants.MESSAGE_LANGUAGE_SELECTED, (obj, s) =>
            {
                if (currentModel.Id == s.Id)
                {
@@ -44,7 +45,7 @@ namespace SustainableRestaurants.Pages.UserControls
 
             // Same rule for unit systems, sent by a different page model under a different message
             // name.
-            MessagingCenter.Subscribe<MetricSystemPageModel, LMSModel>(this, "MetricSystemSelected", (obj, s) =>
+            MessagingCenter.Subscribe<MetricSystemPageModel, LMSModel>(this, GlobalConstants.MESSAGE_METRIC_SYSTEM_SELECTED, (obj, s) =>
             {
                 if (currentModel.Id == s.Id)
                 {
@@ -67,8 +68,8 @@ namespace SustainableRestaurants.Pages.UserControls
             base.OnDisappearing();
             // Subscriptions are keyed on this cell, so they must be dropped when it leaves the
             // screen or hidden cells would keep reacting.
-            MessagingCenter.Unsubscribe<LanguagesPageModel, LMSModel>(this, "LanguageSelected");
-            MessagingCenter.Unsubscribe<MetricSystemPageModel, LMSModel>(this, "MetricSystemSelected");
+            MessagingCenter.Unsubscribe<LanguagesPageModel, LMSModel>(this, GlobalConstants.MESSAGE_LANGUAGE_SELECTED);
+            MessagingCenter.Unsubscribe<MetricSystemPageModel, LMSModel>(this, GlobalConstants.MESSAGE_METRIC_SYSTEM_SELECTED);
         }
 
         protected override void OnBindingContextChanged()
@@ -78,8 +79,8 @@ namespace SustainableRestaurants.Pages.UserControls
             // here too.
             if (BindingContext == null)
             {
-                MessagingCenter.Unsubscribe<LanguagesPageModel, LMSModel>(this, "LanguageSelected");
-                MessagingCenter.Unsubscribe<MetricSystemPageModel, LMSModel>(this, "MetricSystemSelected");
+                MessagingCenter.Unsubscribe<LanguagesPageModel, LMSModel>(this, GlobalConstants.MESSAGE_LANGUAGE_SELECTED);
+                MessagingCenter.Unsubscribe<MetricSystemPageModel, LMSModel>(this, GlobalConstants.MESSAGE_METRIC_SYSTEM_SELECTED);
             }
             else if (BindingContext is LMSModel)
             {

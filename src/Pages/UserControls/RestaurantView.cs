@@ -2,6 +2,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using SustainableRestaurants.Models.RemoteModels;
+using SustainableRestaurants.Utils;
 
 using Xamarin.Forms.Xaml;
 
@@ -29,7 +30,7 @@ namespace SustainableRestaurants.Pages.UserControls {
 				if (item != null) {
 					imgFavourites.Source = item.IsInFavourites ? "addtopreferiti.png" : "preferiti.png";
 					item.IsInFavourites = !item.IsInFavourites;
-					MessagingCenter.Send (this, "MessFavourites", item);
+					MessagingCenter.Send (this, GlobalConstants.MESSAGE_ADD_REMOVE_FAVOURITES, item);
 				}
 			}
 		}

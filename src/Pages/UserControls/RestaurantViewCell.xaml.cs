@@ -1,6 +1,7 @@
 using System;
 using SustainableRestaurants.Models.LocalModels;
 using SustainableRestaurants.Models.RemoteModels;
+using SustainableRestaurants.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -15,13 +16,13 @@ namespace SustainableRestaurants.Pages.UserControls
             {
                 imgFavourites.Source = restaurant.IsInFavourites ? "addtopreferiti.png" : "preferiti.png";
                 restaurant.IsInFavourites = !restaurant.IsInFavourites;
-                MessagingCenter.Send(this, "MessFavourites", restaurant);
+                MessagingCenter.Send(this, GlobalConstants.MESSAGE_ADD_REMOVE_FAVOURITES, restaurant);
             }
             else if (BindingContext != null && BindingContext is FavouriteModel favourite)
             {
                 imgFavourites.Source = favourite.IsInFavourites ? "addtopreferiti.png" : "preferiti.png";
                 favourite.IsInFavourites = !favourite.IsInFavourites;
-                MessagingCenter.Send(this, "MessFavourites", favourite);
+                MessagingCenter.Send(this, GlobalConstants.MESSAGE_ADD_REMOVE_FAVOURITES, favourite);
             }
         }
 
