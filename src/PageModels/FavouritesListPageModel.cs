@@ -94,7 +94,7 @@ namespace SustainableRestaurants.PageModels
             {
                 // Offline shows a popup; with internet the details are fetched and the page is
                 // pushed. Any other NetworkAccess value does nothing but refresh the selection.
-                return new Command<FavouriteModel>(async (invObj) =>
+                return new Command<FavouriteModel>(async (restaurant) =>
                 {
                     switch (Connectivity.NetworkAccess)
                     {
@@ -102,17 +102,17 @@ namespace SustainableRestaurants.PageModels
                             Device.BeginInvokeOnMainThread(async () => { await PopupNavigation.Instance.PushAsync(new GeneralPopup(), true); });
                             break;
                         case NetworkAccess.Internet:
-                            RestaurantDetailsRequestModel _detailsRequestModel = new RestaurantDetailsRequestModel()
+                            RestaurantDetailsRequestModel detailsRequestModel = new RestaurantDetailsRequestModel()
                             {
                                 DeviceId = await GetDeviceIdAsync()
                             };
                             var tmpresponse = await _restaurantService.GetRestaurantDetailsAsync
-                                (_detailsRequestModel, await GetLocalAccessToken(), invObj.Id);
+                                (detailsRequestModel, await GetLocalAccessToken(), restaurant.Id);
                             if (tmpresponse != null)
                             {
                                 // The details response gets the distance from the list entry, so
                                 // the detail page shows the same distance as the favourites list.
-                                tmpresponse.Distance = invObj.Distance;
+                                tmpresponse.Distance = restaurant.Distance;
                                 await CoreMethods.PushPageModel<RestaurantDetailPageModel>(tmpresponse, false, true);
                             }
                             break;
@@ -146,15 +146,15 @@ namespace SustainableRestaurants.PageModels
                 {
                     IsListVisible = true;
                     //Check favourites
-                    List<long> Favourites = new List<long>();
+                    List<long> favourites = new List<long>();
                     foreach (RestaurantListFavouriteModel item in temprestaurants)
                     {
-                        Favourites.Add(item.Id);
+                        favourites.Add(item.Id);
                     }
                     CheckFavouritesModel checkFavouritesModel = new CheckFavouritesModel()
                     {
                         DeviceId = await GetDeviceIdAsync(),
-                        Favourites = Favourites
+                        Favourites = favourites
                     };
                     var res = await _userService.CheckFavouritesAsync(checkFavouritesModel, await GetLocalAccessToken(), GetUserID());
                     // Removal only happens when the server returns a non-empty list; a null

@@ -146,23 +146,23 @@ namespace SustainableRestaurants.PageModels
         /// <summary>
         /// Any stored language other than "it" shows English as selected.
         /// </summary>
-        private void SetUpLanguage(LMSModel lMSModel, LMSModel lMSModel2)
+        private void SetUpLanguage(LMSModel modelIt, LMSModel modelEn)
         {
             if (GetLanguage() == GlobalConstants.PREFERENCES_LANGUAGE_KEY_ITA)
             {
                 _selectedLanguage = AppResources.LblLanguageIta;
-                ListSelectedItem = lMSModel;
-                lMSModel.IsSelected = true;
-                lMSModel2.IsSelected = false;
+                ListSelectedItem = modelIt;
+                modelIt.IsSelected = true;
+                modelEn.IsSelected = false;
                 // Sent without a model, unlike the message from ListSelectedItemCommand.
                 MessagingCenter.Send(this, GlobalConstants.MESSAGE_LANGUAGE_SELECTED);
             }
             else
             {
                 _selectedLanguage = AppResources.LblLanguageEng;
-                ListSelectedItem = lMSModel2;
-                lMSModel.IsSelected = false;
-                lMSModel2.IsSelected = true;
+                ListSelectedItem = modelEn;
+                modelIt.IsSelected = false;
+                modelEn.IsSelected = true;
                 MessagingCenter.Send(this, GlobalConstants.MESSAGE_LANGUAGE_SELECTED);
             }
         }

@@ -32,28 +32,28 @@ namespace SustainableRestaurants.PageModels
         {
             _userService = userService;
             ListItemsSource = new ObservableCollection<LMSModel>();
-            LMSModel model = new LMSModel
+            LMSModel modelKm = new LMSModel
             {
                 Id = 0,
                 Title = "Km"
             };
-            ListItemsSource.Add(model);
-            LMSModel model2 = new LMSModel
+            ListItemsSource.Add(modelKm);
+            LMSModel modelMiles = new LMSModel
             {
                 Id = 1,
                 Title = "Miles"
             };
-            ListItemsSource.Add(model2);
+            ListItemsSource.Add(modelMiles);
             actualUseMiles = GetUseMiles();
             if (actualUseMiles)
             {
-                model.IsSelected = false;
-                model2.IsSelected = true;
+                modelKm.IsSelected = false;
+                modelMiles.IsSelected = true;
             }
             else
             {
-                model.IsSelected = true;
-                model2.IsSelected = false;
+                modelKm.IsSelected = true;
+                modelMiles.IsSelected = false;
             }
         }
 

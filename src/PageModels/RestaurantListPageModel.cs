@@ -1490,13 +1490,13 @@ namespace SustainableRestaurants.PageModels
                     // The visible history is emptied first; the Realm rows are removed below.
                     SearchViewItemsSource?.Clear();
 
-                    var TAGS = realmInstance.All<SearchViewModel>();
-                    if (TAGS != null)
+                    var savedSearches = realmInstance.All<SearchViewModel>();
+                    if (savedSearches != null)
                     {
-                        var searchTAGS = TAGS.ToList();
-                        if (searchTAGS != null)
+                        var savedSearchList = savedSearches.ToList();
+                        if (savedSearchList != null)
                         {
-                            foreach (var item in searchTAGS)
+                            foreach (var item in savedSearchList)
                             {
                                 // Each row is removed in its own write transaction. A failure
                                 // leaves the rows removed so far deleted.
@@ -1945,11 +1945,11 @@ namespace SustainableRestaurants.PageModels
                 IsFrameVisible = false;
             }
 
-            var tagsSave = realmInstance.All<SearchViewModel>();
-            if (tagsSave != null)
+            var savedSearches = realmInstance.All<SearchViewModel>();
+            if (savedSearches != null)
             {
-                var tempTagsSave = tagsSave.ToList();
-                if (tempTagsSave != null && tempTagsSave.Count > 0)
+                var savedSearchList = savedSearches.ToList();
+                if (savedSearchList != null && savedSearchList.Count > 0)
                 {
                     IsClearHistoryVisible = true;
                 }
@@ -2871,9 +2871,9 @@ namespace SustainableRestaurants.PageModels
                 // The id may be any object, so it is parsed from its text.
                 data.TryGetValue("id", out object val);
 
-                long longId;
+                long restaurantId;
                 // If parsing fails, the id stays 0 and the request is sent with it.
-                long.TryParse(val.ToString(), out longId);
+                long.TryParse(val.ToString(), out restaurantId);
 
                 RestaurantDetailsRequestModel restaurantDetailsRequestModel = new RestaurantDetailsRequestModel
                 {
@@ -2881,7 +2881,7 @@ namespace SustainableRestaurants.PageModels
                 };
 
                 var restaurant = await _restaurantService.GetRestaurantDetailsAsync(restaurantDetailsRequestModel,
-                    await GetLocalAccessToken(), longId);
+                    await GetLocalAccessToken(), restaurantId);
 
                 if (restaurant != null)
                 {
@@ -2934,13 +2934,13 @@ namespace SustainableRestaurants.PageModels
 			{
                 SearchViewItemsSource.Clear();
 
-                var TAGS = realmInstance.All<SearchViewModel>();
-                if (TAGS != null)
+                var savedSearches = realmInstance.All<SearchViewModel>();
+                if (savedSearches != null)
                 {
-                    var searchTAGS = TAGS.ToList();
-                    if (searchTAGS != null)
+                    var savedSearchList = savedSearches.ToList();
+                    if (savedSearchList != null)
                     {
-                        foreach (var item in searchTAGS)
+                        foreach (var item in savedSearchList)
                         {
                             // Inserting each row at index 0 reverses the stored order, so the
                             // newest search appears first.
@@ -3240,18 +3240,18 @@ namespace SustainableRestaurants.PageModels
 
         private void SaveSearch()
 		{
-            var TAGS = realmInstance.All<SearchViewModel>();
-            if (TAGS != null)
+            var savedSearches = realmInstance.All<SearchViewModel>();
+            if (savedSearches != null)
             {
-                var searchTAGS = TAGS.ToList();
-                if (searchTAGS != null)
+                var savedSearchList = savedSearches.ToList();
+                if (savedSearchList != null)
                 {
                     // Avoids duplicate history rows: nothing is saved if a similar entry already
                     // exists.
                     bool resultSimilitud = false;
                     if (!string.IsNullOrEmpty(NameSearchText) || !string.IsNullOrEmpty(AddressSearchText))
                     {
-                        foreach (var item in searchTAGS)
+                        foreach (var item in savedSearchList)
                         {
                             // With name and address, an entry matches when its full text contains
                             // both parts.

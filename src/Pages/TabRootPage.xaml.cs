@@ -26,24 +26,24 @@ namespace SustainableRestaurants.Pages
             // Keeps tab content out of the notch and home-indicator areas on iOS.
             iOsPage.SetUseSafeArea(On<iOS>(), true);
 
-            Page homePageModel = FreshPageModelResolver.ResolvePageModel<RestaurantListPageModel>();
-            Page newsListPageModel = FreshPageModelResolver.ResolvePageModel<AboutUsPageModel>();
-            Page favouriteListPageModel = FreshPageModelResolver.ResolvePageModel<FavouritesListPageModel>();
-            Page searchPageModel = FreshPageModelResolver.ResolvePageModel<SettingsPageModel>();
+            Page restaurantListPage = FreshPageModelResolver.ResolvePageModel<RestaurantListPageModel>();
+            Page aboutUsPage = FreshPageModelResolver.ResolvePageModel<AboutUsPageModel>();
+            Page favouritesListPage = FreshPageModelResolver.ResolvePageModel<FavouritesListPageModel>();
+            Page settingsPage = FreshPageModelResolver.ResolvePageModel<SettingsPageModel>();
 
             // Tabs appear in the order added, so the restaurant list is the first tab.
-            Children.Add(homePageModel);
-            Children.Add(newsListPageModel);
-            Children.Add(favouriteListPageModel);
-            Children.Add(searchPageModel);
+            Children.Add(restaurantListPage);
+            Children.Add(aboutUsPage);
+            Children.Add(favouritesListPage);
+            Children.Add(settingsPage);
 
             // An async void handler: the caller cannot await it, so failures must be caught here
             // or they would be unobserved.
             RefreshHomePage += async delegate
             {
-                if (homePageModel != null)
+                if (restaurantListPage != null)
                 {
-                    if (homePageModel.BindingContext is RestaurantListPageModel viewModel)
+                    if (restaurantListPage.BindingContext is RestaurantListPageModel viewModel)
                     {
                         try
                         {

@@ -54,15 +54,15 @@ namespace SustainableRestaurants.Pages.UserControls
         {
             base.OnSizeAllocated(width, height);
 
-            if (BindingContext is RestaurantListPageModel restaurantListPage)
+            if (BindingContext is RestaurantListPageModel restaurantListPageModel)
             {
-                Position Position = await restaurantListPage?.GetCurrentPosition();
+                Position position = await restaurantListPageModel?.GetCurrentPosition();
 
                 if (Map != null)
                 {
-                    restaurantListPage.Map = this.Map; // Safe MapView dependency!
+                    restaurantListPageModel.Map = this.Map; // Safe MapView dependency!
 
-                    this.Map.MoveToRegion(MapSpan.FromCenterAndRadius(Position, Distance.FromMeters(500)), true);
+                    this.Map.MoveToRegion(MapSpan.FromCenterAndRadius(position, Distance.FromMeters(500)), true);
                 }
             }
         }
