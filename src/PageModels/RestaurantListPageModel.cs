@@ -2489,15 +2489,7 @@ namespace SustainableRestaurants.PageModels
         {
 			try
 			{
-                isGeneralBtnLoadMoreListVisible = false;
-                IsBtnLoadMoreListVisible = false;
-                page = 1;
-
-                searchRestaurantModel = null;
-                NameSearchText = "";
-                AddressSearchText = "";
-                autocompleteLatitude = "";
-                autocompleteLongitude = "";
+                ClearFields();
 
                 selectedFilter = EFilter.All;
 
